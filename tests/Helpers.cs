@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
@@ -46,6 +47,8 @@ namespace belmeVik.Tests
             Assert.Equal(new byte[] { 0xff, 0xfb, 0x1f }, Read(3));
         }
 
+        public static byte[] B(params int[] b) { return b.Select(x => (byte)x).ToArray(); }
+
         public static T Field<T>(object o, string name)
         {
             return (T)o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
@@ -66,8 +69,11 @@ namespace belmeVik.Tests
         public byte[] Read(int n)
         {
             var buf = new byte[n];
-            for (int got = 0; got < n; )
-                got += Server.Receive(buf, got, n - got, SocketFlags.None);
+            for (int got = 0, r = 1; got < n; got += r)
+            {
+                r = Server.Receive(buf, got, n - got, SocketFlags.None);
+                Assert.NotEqual(0, r);
+            }
             return buf;
         }
 

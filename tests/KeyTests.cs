@@ -4,13 +4,12 @@ using System.Text;
 using System.Windows.Forms;
 using Xunit;
 using belmeVik;
+using static belmeVik.Tests.Peer;
 
 namespace belmeVik.Tests
 {
     public class KeyTests
     {
-        static byte[] B(params int[] b) { return b.Select(x => (byte)x).ToArray(); }
-
         [Fact]
         public void TypedKeysAreSentInTheChosenEncoding()
         {

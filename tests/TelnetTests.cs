@@ -2,13 +2,12 @@ using System.Linq;
 using System.Text;
 using Xunit;
 using belmeVik;
+using static belmeVik.Tests.Peer;
 
 namespace belmeVik.Tests
 {
     public class TelnetTests
     {
-        static byte[] B(params int[] b) { return b.Select(x => (byte)x).ToArray(); }
-
         [Fact]
         public void NegotiationIsAnswered()
         {
