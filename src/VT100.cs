@@ -211,8 +211,8 @@ namespace belmeVik
             }
         }
         /// <summary>
-        /// Runs on a thread-pool thread, not the UI thread. Parsing and ShowErrorMessage are
-        /// reached from here.
+        /// Runs on a thread-pool thread, not the UI thread. Each chunk is handed to Parsing on the
+        /// form's thread; ShowErrorMessage is reached from here.
         /// </summary>
         private void OnReceive(IAsyncResult ar)
         {
@@ -242,11 +242,11 @@ namespace belmeVik
                 // is reused by the next BeginReceive.
                 byte []bData = new byte[setted];
                 Array.Copy(state.buffer,0,bData,0,setted);
-                Parsing(bData);
+                this.BeginInvoke(new SendBytesDelegate(Parsing), new object[]{bData});
                 try
                 {
-                    // The next read starts only after this chunk is parsed, so chunks are handled
-                    // in order, one at a time.
+                    // The next read starts once this chunk is queued; the form's thread parses the
+                    // chunks in order, one at a time.
                     s.BeginReceive(state.buffer, 0, 4096, SocketFlags.None, new AsyncCallback(this.OnReceive), state);        
                 }
                 catch

@@ -71,6 +71,8 @@ namespace belmeVik.Tests
             var buf = new byte[n];
             for (int got = 0, r = 1; got < n; got += r)
             {
+                // The terminal answers from the form's thread, so the messages are pumped meanwhile.
+                WaitFor(() => Server.Poll(0, SelectMode.SelectRead));
                 r = Server.Receive(buf, got, n - got, SocketFlags.None);
                 Assert.NotEqual(0, r);
             }
@@ -154,8 +156,9 @@ namespace belmeVik.Tests
                     Form found = null;
                     try
                     {
+                        // Until InvokeRequired holds, Invoke would run act here, on this thread.
                         foreach (Form f in Application.OpenForms)
-                            if (f.GetType().Name == type && f.Visible)
+                            if (f.GetType().Name == type && f.Visible && f.InvokeRequired)
                                 found = f;
                     }
                     catch (InvalidOperationException) { }
