@@ -89,10 +89,10 @@ namespace belmeVik
 		}
 		public void Reset(Color fg,Color bg)
 		{
-			// Clears from the cursor column onward on each row from the cursor row up to, but not
-			// including, iRegionBottom.
-			for(int i=iCursorY;i<iRegionBottom;i++)
-				for(int j=iCursorX;j<iSizeX;j++)
+			// Clears from the cursor to the end of the screen: the cursor row from the cursor column
+			// onward, and every row below it whole.
+			for(int i=iCursorY;i<iSizeY;i++)
+				for(int j=(i==iCursorY?iCursorX:0);j<iSizeX;j++)
 				{
 					Matrix[j,i].chr=' ';
 					Matrix[j,i].clrBg=bg;

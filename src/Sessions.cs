@@ -167,8 +167,20 @@ namespace belmeVik
 			string v_SessionName=lbSess.SelectedItem.ToString();
 			string v_scaption=lbSess.SelectedItem.ToString();
 			sn.SessionName=v_scaption;
-			if (sn.ShowDialog()==DialogResult.Cancel) return;
+			if (sn.ShowDialog()==DialogResult.Cancel)
+			{
+				sn.Dispose();
+				return;
+			}
 			string s=sn.SessionName;
+			// Renaming onto another profile's name would overwrite that profile. The list holds
+			// every saved name, and names are compared without case, as the registry does.
+			if (String.Compare(s,v_SessionName,true)!=0 && lbSess.FindStringExact(s)>=0)
+			{
+				MessageBox.Show("Session "+s+" already exists !","Warning",MessageBoxButtons.OK,MessageBoxIcon.Asterisk,MessageBoxDefaultButton.Button1);
+				sn.Dispose();
+				return;
+			}
 
 			// Every value is read before the old key is deleted, so renaming a profile to its own
 			// name still keeps its settings.

@@ -118,9 +118,10 @@ namespace belmeVik
 		}
 		protected override void OnResize(EventArgs e)
 		{                
-			// Reinit is skipped until the control has a parent, but the size report is still
-			// attempted and falls into the catch if the cast fails.
-			if(Parent!=null)
+			// Reinit is skipped until the control has a parent, and while the client area is smaller
+			// than one glyph (a minimised window), which would give a grid with no rows or columns.
+			// The size report is still attempted and falls into the catch if the cast fails.
+			if(Parent!=null && this.ClientSize.Width>=iFntX && this.ClientSize.Height>=iFntY)
 			{
 				Reinit();
 			}
@@ -136,11 +137,14 @@ namespace belmeVik
 			for(int i=0;i<ar.Count;i++)
 			{
 				// A failing character is dropped and the rest of the buffer is still processed, so
-				// one bad cell index cannot stop the whole update.
+				// one bad cell index cannot stop the whole update. The parser goes back to plain
+				// text, so the characters after a failed sequence are not taken into it.
 				try{
 					AddChar((char)ar[i]);
 				}
 				catch{
+					ts=TerminalState.REGULAR;
+					prm.Clear();
 				}
 			}
 		}
@@ -291,7 +295,7 @@ namespace belmeVik
 		}
 		private void CommandG1(char ch)
 		{
-			charPanel.isG1=true;
+			// Designating a set for G1 does not switch it on; SO (0x0e) does that.
 		}
 
 		private void CommandCSI(char ch)
@@ -652,10 +656,7 @@ namespace belmeVik
 					ts=TerminalState.REGULAR;
 					break;
 				case 'H': // Tab Set
-					charPanel.isDirtyLine[charPanel.iCursorY]=true;
-					charPanel.iCursorX=0;
-					charPanel.iCursorY=0;
-					charPanel.isDirtyLine[0]=true;
+					// Tab stops stay at every 8 columns, so a tab set is read and ignored.
 					ts=TerminalState.REGULAR;
 					break;
 				case 'I': // Reverse LF
@@ -740,13 +741,14 @@ namespace belmeVik
 			{
 				g.DrawImage(bmp,OffsetX,OffsetY);
 			}
+			g.Dispose();
 			// The dirty flags are cleared only after the bitmap has been copied to the screen.
 			charPanel.ClearDirty();
 		}
 		protected override void OnPaint(PaintEventArgs pe)
 		{
 			Graphics g=pe.Graphics;
-			Brush brush=new SolidBrush(Color.Black);
+			Brush brush=brBlack;
 			if(isDouble)
 			{
 				g.FillRectangle(brush,0,0,Size.Width,OffsetY);

@@ -27,7 +27,7 @@ namespace belmeVik
         /// null.
         /// </summary>
         public Encoding enc;
-        private static ManualResetEvent connectDone = new ManualResetEvent(false);
+        private ManualResetEvent connectDone = new ManualResetEvent(false);
 
         public Terminal terminal1;
         public delegate void SendBytesDelegate(byte[] buf);
@@ -113,10 +113,12 @@ namespace belmeVik
                 // Offers option 0x1f before any data is read. It is the option the window-size
                 // reports below are sent under.
                 SpecialSocketSend(new byte[]{0xff,0xfb,0x1f});
-                IAsyncResult ar = sckt.BeginReceive(state.buffer, 0, 4096, SocketFlags.None, new AsyncCallback(this.OnReceive), state);        
-                // Reset only after the first receive has started. From here until an error path
-                // runs, Disconnect waits. connectDone is static, so all terminals share it.
+                // Reset and marked connected before the first receive starts, so a receive that
+                // ends at once leaves both as its error path set them. From here until an error
+                // path runs, Disconnect waits. Each terminal has its own connectDone.
                 connectDone.Reset();
+                this.isConnected = true;                                                                           
+                IAsyncResult ar = sckt.BeginReceive(state.buffer, 0, 4096, SocketFlags.None, new AsyncCallback(this.OnReceive), state);        
             }
             catch
             {
@@ -125,12 +127,10 @@ namespace belmeVik
                     sckt.Close();
                 }
                 catch { }
+                this.isConnected = false;
                 ShowErrorMessage("Can not to read data !");
                 return;
             }
-            // Set only once the first receive is running. Every failure path above returns with it
-            // unchanged.
-            this.isConnected = true;                                                                           
         }
         public void SocketSend(byte[]msg)
         {
@@ -411,13 +411,21 @@ namespace belmeVik
             
             if (this.isShowMessage)
             {
+                // A box asked for on the socket callback thread is shown on the form's thread:
+                // Mono's Windows Forms crashes when two threads draw at once, as when a send on
+                // the form's thread fails while the callback reports the same lost connection.
+                if (this.InvokeRequired)
+                {
+                    this.Invoke(new MethodInvoker(delegate { ShowErrorMessage(msg); }));
+                    return;
+                }
                 if (MessageBox.Show(msg + "\r\nHide terminal ?","Error !",
                     MessageBoxButtons.YesNo,
                     MessageBoxIcon.Error,
                     MessageBoxDefaultButton.Button1 
                     ) == DialogResult.Yes)
                 {
-                    // Hide goes through Invoke because this can run on the socket callback thread.
+                    // This runs on the form's thread, where Invoke calls the delegate directly.
                     this.Invoke(this.hideDelegate);                    
                 }
             }
@@ -515,12 +523,13 @@ namespace belmeVik
                 }
                 if (opt==TelnetOptions.NAWS)
                 {
-                    // Width and height go in the low bytes at 4 and 6, and the high bytes stay 0.
-                    // Example: 80 by 24 gives ff fa 1f 00 50 00 18 ff f0. Convert.ToByte throws
-                    // OverflowException above 255.
+                    // Width and height go as 16-bit values, high byte first, at 3-4 and 5-6.
+                    // Example: 80 by 24 gives ff fa 1f 00 50 00 18 ff f0, and 300 columns 01 2c.
                     byte []bCmd= new byte[9]{0xff,0xfa,0x1f,0,0,0,0,0xff,0xf0};
-                    bCmd[4] = Convert.ToByte(CharPanel.iSizeX);
-                    bCmd[6] = Convert.ToByte(CharPanel.iSizeY);
+                    bCmd[3] = Convert.ToByte(CharPanel.iSizeX >> 8);
+                    bCmd[4] = Convert.ToByte(CharPanel.iSizeX & 0xff);
+                    bCmd[5] = Convert.ToByte(CharPanel.iSizeY >> 8);
+                    bCmd[6] = Convert.ToByte(CharPanel.iSizeY & 0xff);
                     
                     SpecialSocketSend(bCmd);
                     mpState =  MainParserState.MAIN;
@@ -548,9 +557,11 @@ namespace belmeVik
                 byte []bCmd= new byte[10]
                     {0xff,0xfa,0x1f,0,0,0,0,0xff,0xf0,0x00};
     
-                // Each size must fit 0 to 255, or Convert.ToByte throws OverflowException.
-                bCmd[4] = Convert.ToByte(x);
-                bCmd[6] = Convert.ToByte(y);
+                // Each size goes as a 16-bit value, high byte first.
+                bCmd[3] = Convert.ToByte(x >> 8);
+                bCmd[4] = Convert.ToByte(x & 0xff);
+                bCmd[5] = Convert.ToByte(y >> 8);
+                bCmd[6] = Convert.ToByte(y & 0xff);
                 SpecialSocketSend(bCmd);
                 byte []bCont= new byte[1]{0x00};
                 SpecialSocketSend(bCont);
@@ -573,10 +584,10 @@ namespace belmeVik
 
         TelnetCommands tc;
         /// <summary>
-        /// Static, so a command split across two received chunks resumes in the right state. Every
-        /// VT100 instance shares this one state.
+        /// Kept between chunks, so a command split across two received chunks resumes in the right
+        /// state. Each VT100 instance has its own.
         /// </summary>
-        static MainParserState mpState = MainParserState.MAIN;
+        MainParserState mpState = MainParserState.MAIN;
 
         #endregion
         #region MainMenu

@@ -105,11 +105,9 @@ namespace belmeVik.Tests
         {
             using (var p = new Peer())
             {
-                // ESC 7 8 E I > are read and ignored.
-                p.Parse("a\x1b" + "7b\x1b" + "8c\x1b" + "Ed\x1bIe\x1b>f");
-                Assert.Equal("abcdef", p.Row(0));
-                p.Parse("\x1bHX");
-                Assert.Equal("Xbcdef", p.Row(0));
+                // ESC 7 8 E I > and H (tab set) are read and ignored.
+                p.Parse("a\x1b" + "7b\x1b" + "8c\x1b" + "Ed\x1bIe\x1b>f\x1bHX");
+                Assert.Equal("abcdefX", p.Row(0));
                 p.Parse("\x1b[31m\x1b[2;3r\x1b" + "c");
                 Assert.Equal("", p.Row(0));
                 Assert.Equal(Terminal.clrFgDef, Terminal.clrFgCurrent);
@@ -132,8 +130,9 @@ namespace belmeVik.Tests
         {
             using (var p = new Peer())
             {
-                p.Parse("\x1b(0lqkxmj\x1b(B q\x0eq\x0fq\x1b)0tu\x0f");
-                Assert.Equal("┌─┐│└┘ q─q├┤", p.Row(0));
+                // ESC ) 0 only designates G1; SO switches it on.
+                p.Parse("\x1b(0lqkxmj\x1b(B q\x0eq\x0fq\x1b)0tu\x0etu\x0f");
+                Assert.Equal("┌─┐│└┘ q─qtu├┤", p.Row(0));
             }
         }
 

@@ -79,12 +79,23 @@ namespace belmeVik.Tests
         public void EditRenamesAndKeepsEveryValue()
         {
             Write("test-old", "host");
+            Write("test-other", "other");
             try
             {
-                string warning = null;
+                string warning = null, exists = null;
                 Show(new Sessions(), f =>
                 {
                     List(f).SelectedItem = "test-old";
+                    // Another profile's name, in any case, is refused and that profile kept.
+                    var taken = new Answer("SessName", n =>
+                    {
+                        ((SessName)n).SessionName = "TEST-OTHER";
+                        n.Menu.MenuItems[0].PerformClick();
+                    });
+                    var refused = Answer.Box(DialogResult.OK);
+                    f.Menu.MenuItems[1].MenuItems[1].PerformClick();
+                    taken.Done();
+                    exists = refused.Done();
                     var name = new Answer("SessName", n =>
                     {
                         Assert.Equal("test-old", ((SessName)n).SessionName);
@@ -101,6 +112,9 @@ namespace belmeVik.Tests
                     f.Menu.MenuItems[1].MenuItems[0].PerformClick();
                 });
                 Assert.Equal("Session name is empty !", warning);
+                Assert.Equal("Session TEST-OTHER already exists !", exists);
+                using (RegistryKey o = Open("test-other"))
+                    Assert.Equal("other", o.GetValue("Servername"));
                 Assert.Null(Open("test-old"));
                 RegistryKey k = Open("test-new");
                 foreach (string v in Names.Where(v => v != "Servername" && v != "Password"))
@@ -109,7 +123,7 @@ namespace belmeVik.Tests
                 Assert.Equal("pw", SessName.DecPass((string)k.GetValue("Password")));
                 k.Close();
             }
-            finally { Delete("test-old", "test-new"); }
+            finally { Delete("test-old", "test-new", "test-other"); }
         }
 
         [Fact]

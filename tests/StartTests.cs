@@ -24,8 +24,12 @@ namespace belmeVik.Tests
         [Fact]
         public void ExitHidesTheTerminalAndTheNextConnectStartsAnew()
         {
+            var idle = new VT100();
             using (var p = new Peer())
             {
+                // A terminal that never connected does not wait on another one's connection.
+                Assert.True(System.Threading.Tasks.Task.Run(() => idle.Disconnect()).Wait(2000));
+                idle.Dispose();
                 VT100 first = p.Vt;
                 Socket old = p.Server;
                 p.Item(0).PerformClick();
@@ -102,9 +106,13 @@ namespace belmeVik.Tests
                 t.FontSize = 16;
                 Assert.True(CharPanel.iSizeX < wide);
                 Assert.Equal(new byte[] { 255, 250, 31, 0, (byte)CharPanel.iSizeX, 0, (byte)CharPanel.iSizeY, 255, 240, 0, 0 }, p.Read(11));
-                p.Vt.ClientSize = new System.Drawing.Size(p.Vt.ClientSize.Width + 100, p.Vt.ClientSize.Height);
-                Assert.Equal(t.ClientSize.Width / t.iFntX, CharPanel.iSizeX);
-                Assert.Equal(new byte[] { 255, 250, 31, 0, (byte)CharPanel.iSizeX, 0, (byte)CharPanel.iSizeY, 255, 240, 0, 0 }, p.Read(11));
+                p.Vt.ClientSize = new System.Drawing.Size(300 * t.iFntX, p.Vt.ClientSize.Height);
+                Assert.Equal(300, CharPanel.iSizeX);
+                // Sizes go as 16-bit values, high byte first: 300 columns are 01 2c.
+                Assert.Equal(new byte[] { 255, 250, 31, 1, 44, 0, (byte)CharPanel.iSizeY, 255, 240, 0, 0 }, p.Read(11));
+                // Smaller than one glyph, as a minimised window is, the grid stays as it was.
+                t.Size = new System.Drawing.Size(t.iFntX - 1, t.iFntY - 1);
+                Assert.Equal(300, CharPanel.iSizeX);
             }
         }
     }

@@ -43,6 +43,13 @@ namespace belmeVik.Tests
                 p.Server.Send(B(255, 255, 255, 241, 255, 253, 99, 'o', 'k'));
                 Assert.Equal(B(255, 252, 99), p.Read(3));
                 Peer.WaitFor(() => p.Row(0) == "ok");
+                // An IAC left open in one terminal does not take another terminal's text.
+                using (var q = new Peer())
+                {
+                    p.Vt.Parsing(B(255));
+                    q.Parse("ok");
+                    Assert.Equal("ok", q.Row(0));
+                }
             }
         }
 
