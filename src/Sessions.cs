@@ -173,12 +173,12 @@ namespace belmeVik
 				return;
 			}
 			string s=sn.SessionName;
+			sn.Dispose();
 			// Renaming onto another profile's name would overwrite that profile. The list holds
 			// every saved name, and names are compared without case, as the registry does.
 			if (String.Compare(s,v_SessionName,true)!=0 && lbSess.FindStringExact(s)>=0)
 			{
 				MessageBox.Show("Session "+s+" already exists !","Warning",MessageBoxButtons.OK,MessageBoxIcon.Asterisk,MessageBoxDefaultButton.Button1);
-				sn.Dispose();
 				return;
 			}
 
@@ -215,8 +215,6 @@ namespace belmeVik
 			regsubkey.SetValue("LocalEcho",v_LECHO);
 			regsubkey.SetValue("Encoding",v_ENC);		
 			regsubkey.Close();
-
-			sn.Dispose();
 
 			// Reloads the list so the new name shows in sorted order. Selection goes back to the
 			// first profile.
