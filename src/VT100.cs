@@ -110,9 +110,9 @@ namespace belmeVik
             
             try
             {
-                // Offers option 0x1f before any data is read. It is the option the window-size
-                // reports below are sent under.
-                SpecialSocketSend(new byte[]{0xff,0xfb,0x1f});
+                // Offers NAWS before any data is read. It is the option the window-size reports
+                // below are sent under.
+                SpecialSocketSend(new byte[]{(byte)TelnetCommands.IAC,(byte)TelnetCommands.WILL,(byte)TelnetOptions.NAWS});
                 // Reset and marked connected before the first receive starts, so a receive that
                 // ends at once leaves both as its error path set them. From here until an error
                 // path runs, Disconnect waits. Each terminal has its own connectDone.
@@ -284,13 +284,13 @@ namespace belmeVik
                 byte b = bData[i];
                 switch ( mpState ) {
                     case MainParserState.MAIN:
-                        if (b==0xff) 
+                        if (b==(byte)TelnetCommands.IAC) 
                         {
                             mpState=MainParserState.IAC;
                             continue;
                         }
                         // From the first non-IAC byte, the rest of the chunk goes to the screen as
-                        // text and the loop ends. Any 0xff bytes after it are not handled by this
+                        // text and the loop ends. Any IAC bytes after it are not handled by this
                         // switch.
                         byte []bTelnet = new byte[bData.Length-i];
                         Array.Copy(bData,i,bTelnet,0,bData.Length-i);
@@ -391,11 +391,12 @@ namespace belmeVik
         }
         private void ProcessSE()
         {                      
-            // Answers when the subnegotiation for option 0x18 ends; this is the option DO TYPE
-            // accepts. The reply is framed by IAC SB and IAC SE.
-            if (this.bSub == 0x18)
+            // Answers when the subnegotiation for TYPE ends, the option DO TYPE accepts. The reply
+            // is framed by IAC SB and IAC SE.
+            if (this.bSub == (byte)TelnetOptions.TYPE)
             {                
-                SpecialSocketSend(new byte[]{0xff,0xfa,0x18,0x00,0x56,0x54,0x31,0x30,0x30,0xff,0xf0});
+                SpecialSocketSend(new byte[]{(byte)TelnetCommands.IAC,(byte)TelnetCommands.SB,(byte)TelnetOptions.TYPE,
+                    0x00,0x56,0x54,0x31,0x30,0x30,(byte)TelnetCommands.IAC,(byte)TelnetCommands.SE});
             }                
             mpState = MainParserState.MAIN;
         }
@@ -481,14 +482,14 @@ namespace belmeVik
             {
                 if (this.tc==TelnetCommands.DO)
                 {                    
-                    byte []bCmd= new byte[3]{0xff,0xfb, (byte)opt};
+                    byte []bCmd= new byte[3]{(byte)TelnetCommands.IAC,(byte)TelnetCommands.WILL, (byte)opt};
                     SpecialSocketSend(bCmd);
                     mpState =  MainParserState.MAIN;
                     return;
                 }
                 if (this.tc==TelnetCommands.WILL)
                 {
-                    byte []bCmd= new byte[3]{0xff,0xfd, (byte)opt};
+                    byte []bCmd= new byte[3]{(byte)TelnetCommands.IAC,(byte)TelnetCommands.DO, (byte)opt};
                     SpecialSocketSend(bCmd);
                     mpState =  MainParserState.MAIN;
                     return;
@@ -498,14 +499,14 @@ namespace belmeVik
             {
                 if (this.tc==TelnetCommands.DO)
                 {                    
-                    byte []bCmd= new byte[3]{0xff,0xfb, (byte)opt};
+                    byte []bCmd= new byte[3]{(byte)TelnetCommands.IAC,(byte)TelnetCommands.WILL, (byte)opt};
                     SpecialSocketSend(bCmd);
                     mpState =  MainParserState.MAIN;
                     return;
                 }
                 if (this.tc==TelnetCommands.WILL)
                 {
-                    byte []bCmd= new byte[3]{0xff,0xfd, (byte)opt};
+                    byte []bCmd= new byte[3]{(byte)TelnetCommands.IAC,(byte)TelnetCommands.DO, (byte)opt};
                     SpecialSocketSend(bCmd);
                     mpState =  MainParserState.MAIN;
                     return;
@@ -516,7 +517,7 @@ namespace belmeVik
                 
                 if (opt==TelnetOptions.TYPE)
                 {
-                    byte []bCmd= new byte[3]{0xff,0xfb, (byte)opt};
+                    byte []bCmd= new byte[3]{(byte)TelnetCommands.IAC,(byte)TelnetCommands.WILL, (byte)opt};
                     SpecialSocketSend(bCmd);
                     mpState =  MainParserState.MAIN;
                     return;
@@ -525,7 +526,8 @@ namespace belmeVik
                 {
                     // Width and height go as 16-bit values, high byte first, at 3-4 and 5-6.
                     // Example: 80 by 24 gives ff fa 1f 00 50 00 18 ff f0, and 300 columns 01 2c.
-                    byte []bCmd= new byte[9]{0xff,0xfa,0x1f,0,0,0,0,0xff,0xf0};
+                    byte []bCmd= new byte[9]{(byte)TelnetCommands.IAC,(byte)TelnetCommands.SB,(byte)TelnetOptions.NAWS,
+                        0,0,0,0,(byte)TelnetCommands.IAC,(byte)TelnetCommands.SE};
                     bCmd[3] = Convert.ToByte(CharPanel.iSizeX >> 8);
                     bCmd[4] = Convert.ToByte(CharPanel.iSizeX & 0xff);
                     bCmd[5] = Convert.ToByte(CharPanel.iSizeY >> 8);
@@ -538,12 +540,12 @@ namespace belmeVik
             }
             if (this.tc==TelnetCommands.DO || this.tc==TelnetCommands.DONT)
             {                    
-                byte []bCmd= new byte[3]{0xff,0xfc, (byte)opt};
+                byte []bCmd= new byte[3]{(byte)TelnetCommands.IAC,(byte)TelnetCommands.WONT, (byte)opt};
                 SpecialSocketSend(bCmd);
             }
             else
             {
-                byte []bCmd= new byte[3]{0xff,0xfe, (byte)opt};
+                byte []bCmd= new byte[3]{(byte)TelnetCommands.IAC,(byte)TelnetCommands.DONT, (byte)opt};
                 SpecialSocketSend(bCmd);
             }
             mpState =  MainParserState.MAIN;
@@ -555,7 +557,8 @@ namespace belmeVik
             if (sckt.Connected)
             {
                 byte []bCmd= new byte[10]
-                    {0xff,0xfa,0x1f,0,0,0,0,0xff,0xf0,0x00};
+                    {(byte)TelnetCommands.IAC,(byte)TelnetCommands.SB,(byte)TelnetOptions.NAWS,0,0,0,0,
+                    (byte)TelnetCommands.IAC,(byte)TelnetCommands.SE,0x00};
     
                 // Each size goes as a 16-bit value, high byte first.
                 bCmd[3] = Convert.ToByte(x >> 8);
