@@ -44,7 +44,6 @@ namespace belmeVik
 		}
 		public void AddChar(char chr,Color fg,Color bg)
 		{
-			char chr1=chr;
 			// Wrapping happens on the next printable character rather than when the last column is
 			// written, so the cursor can sit one past the last column.
 			if(iCursorX>=iSizeX)
@@ -57,19 +56,19 @@ namespace belmeVik
 			// box-drawing glyphs; the codes listed without a glyph are printed unchanged.
 			if(isG1)
 			{
-				switch(chr1)
+				switch(chr)
 				{
-					case '\x71': chr1='─';break;
-					case '\x78': chr1='│';break;
-					case '\x6c': chr1='┌';break;
-					case '\x6b': chr1='┐';break;
-					case '\x74': chr1='├';break;
-					case '\x75': chr1='┤';break;
-					case '\x6d': chr1='└';break;
-					case '\x6a': chr1='┘';break;
-					case '\x61': chr1='░';break;
-					case '\x77': chr1='┬';break;
-					case '\x76': chr1='┴';break;
+					case '\x71': chr='─';break;
+					case '\x78': chr='│';break;
+					case '\x6c': chr='┌';break;
+					case '\x6b': chr='┐';break;
+					case '\x74': chr='├';break;
+					case '\x75': chr='┤';break;
+					case '\x6d': chr='└';break;
+					case '\x6a': chr='┘';break;
+					case '\x61': chr='░';break;
+					case '\x77': chr='┬';break;
+					case '\x76': chr='┴';break;
 					case '\x6e':
 					case '\x6f': 
 					case '\x70': 
@@ -79,7 +78,7 @@ namespace belmeVik
 			}
 			try
 			{
-				Matrix[iCursorX,iCursorY].chr=chr1;
+				Matrix[iCursorX,iCursorY].chr=chr;
 				Matrix[iCursorX,iCursorY].clrBg=bg;
 				Matrix[iCursorX,iCursorY].clrFg=fg;
 				isDirtyLine[iCursorY]=true;

@@ -165,8 +165,7 @@ namespace belmeVik
 			}
 			SessName sn=new SessName();
 			string v_SessionName=lbSess.SelectedItem.ToString();
-			string v_scaption=lbSess.SelectedItem.ToString();
-			sn.SessionName=v_scaption;
+			sn.SessionName=v_SessionName;
 			if (sn.ShowDialog()==DialogResult.Cancel)
 			{
 				sn.Dispose();

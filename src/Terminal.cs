@@ -748,24 +748,23 @@ namespace belmeVik
 		protected override void OnPaint(PaintEventArgs pe)
 		{
 			Graphics g=pe.Graphics;
-			Brush brush=brBlack;
 			if(isDouble)
 			{
-				g.FillRectangle(brush,0,0,Size.Width,OffsetY);
+				g.FillRectangle(brBlack,0,0,Size.Width,OffsetY);
 				// The margins around the centred grid are filled with black here, and
 				// OnPaintBackground does nothing, so the whole client area is still covered.
-				g.FillRectangle(brush,0,OffsetY+(bmp.Height/2),Size.Width,Size.Height-(bmp.Height/2+OffsetY));
-				g.FillRectangle(brush,0,0,OffsetX,Size.Height);
-				g.FillRectangle(brush,OffsetX+(bmp.Width/2),0,Size.Width-(OffsetX+bmp.Width/2),Size.Height);
+				g.FillRectangle(brBlack,0,OffsetY+(bmp.Height/2),Size.Width,Size.Height-(bmp.Height/2+OffsetY));
+				g.FillRectangle(brBlack,0,0,OffsetX,Size.Height);
+				g.FillRectangle(brBlack,OffsetX+(bmp.Width/2),0,Size.Width-(OffsetX+bmp.Width/2),Size.Height);
 				g.DrawImage(bmp,new Rectangle(OffsetX,OffsetY,bmp.Width/2,bmp.Height/2),
 					new Rectangle(0,0,bmp.Width,bmp.Height),GraphicsUnit.Pixel);
 			}
 			else
 			{
-				g.FillRectangle(brush,0,0,Size.Width,OffsetY);
-				g.FillRectangle(brush,0,OffsetY+bmp.Height,Size.Width,Size.Height-(bmp.Height+OffsetY));
-				g.FillRectangle(brush,0,0,OffsetX,Size.Height);
-				g.FillRectangle(brush,OffsetX+bmp.Width,0,Size.Width-(OffsetX+bmp.Width),Size.Height);
+				g.FillRectangle(brBlack,0,0,Size.Width,OffsetY);
+				g.FillRectangle(brBlack,0,OffsetY+bmp.Height,Size.Width,Size.Height-(bmp.Height+OffsetY));
+				g.FillRectangle(brBlack,0,0,OffsetX,Size.Height);
+				g.FillRectangle(brBlack,OffsetX+bmp.Width,0,Size.Width-(OffsetX+bmp.Width),Size.Height);
 				g.DrawImage(bmp,OffsetX,OffsetY);
 			}
 		}

@@ -118,7 +118,7 @@ namespace belmeVik
                 // path runs, Disconnect waits. Each terminal has its own connectDone.
                 connectDone.Reset();
                 this.isConnected = true;                                                                           
-                IAsyncResult ar = sckt.BeginReceive(state.buffer, 0, 4096, SocketFlags.None, new AsyncCallback(this.OnReceive), state);        
+                sckt.BeginReceive(state.buffer, 0, state.buffer.Length, SocketFlags.None, new AsyncCallback(this.OnReceive), state);        
             }
             catch
             {
@@ -137,15 +137,15 @@ namespace belmeVik
             // Only the first byte is checked for CR. With rsend 1 it becomes LF in the caller's
             // array. With rsend 2 the whole message is replaced by CR LF. Any other value leaves
             // it as is.
-            if (msg.Length>0 && msg[0]==(byte)13 ) 
+            if (msg.Length>0 && msg[0]==13 ) 
             {
                 switch (this.rsend) 
                 {
                     case 1:
-                        msg[0]=(byte)10;
+                        msg[0]=10;
                         break;
                     case 2:
-                        msg = new byte[2]{(byte)13,(byte)10};
+                        msg = new byte[2]{13,10};
                         break;
                 }
             }
@@ -247,7 +247,7 @@ namespace belmeVik
                 {
                     // The next read starts once this chunk is queued; the form's thread parses the
                     // chunks in order, one at a time.
-                    s.BeginReceive(state.buffer, 0, 4096, SocketFlags.None, new AsyncCallback(this.OnReceive), state);        
+                    s.BeginReceive(state.buffer, 0, state.buffer.Length, SocketFlags.None, new AsyncCallback(this.OnReceive), state);        
                 }
                 catch
                 {
