@@ -7,8 +7,8 @@ using Microsoft.Win32;
 namespace belmeVik
 {
 	/// <summary>
-	/// Handler names don't match the menu text: Cancel calls menuItem4_Click, Edit calls
-	/// menuItem2_Click, and Delete calls menuItem3_Click.
+	/// Lists the saved profiles: OK returns the selected name, Edit renames a profile and
+	/// Delete removes it.
 	/// </summary>
 	public class Sessions : System.Windows.Forms.Form
 	{
@@ -61,17 +61,17 @@ namespace belmeVik
 			// menuItem3
 			// 
 			this.menuItem3.Text = "Cancel";
-			this.menuItem3.Click += new System.EventHandler(this.menuItem4_Click);
+			this.menuItem3.Click += new System.EventHandler(this.menuItem3_Click);
 			// 
 			// menuItem4
 			// 
 			this.menuItem4.Text = "Edit";
-			this.menuItem4.Click += new System.EventHandler(this.menuItem2_Click);
+			this.menuItem4.Click += new System.EventHandler(this.menuItem4_Click);
 			// 
 			// menuItem5
 			// 
 			this.menuItem5.Text = "Delete";
-			this.menuItem5.Click += new System.EventHandler(this.menuItem3_Click);
+			this.menuItem5.Click += new System.EventHandler(this.menuItem5_Click);
 			// 
 			// lbSess
 			// 
@@ -139,7 +139,7 @@ namespace belmeVik
 			lbSess.Size = new System.Drawing.Size(this.ClientSize.Width - 6,lbSess.Size.Height);
 		}
 
-		private void menuItem4_Click(object sender, System.EventArgs e)
+		private void menuItem3_Click(object sender, System.EventArgs e)
 		{
 			this.DialogResult = DialogResult.Cancel;
 		}
@@ -156,7 +156,7 @@ namespace belmeVik
 			this.DialogResult = DialogResult.OK;
 		}
 
-		private void menuItem2_Click(object sender, System.EventArgs e)
+		private void menuItem4_Click(object sender, System.EventArgs e)
 		{
 			if (lbSess.SelectedItem == null)
 			{
@@ -220,7 +220,7 @@ namespace belmeVik
 			Sessions_Load(this,null);
 		}
 
-		private void menuItem3_Click(object sender, System.EventArgs e)
+		private void menuItem5_Click(object sender, System.EventArgs e)
 		{
 			if (lbSess.SelectedItem == null)
 			{

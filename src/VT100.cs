@@ -218,10 +218,10 @@ namespace belmeVik
         {
             ReadStateObject state = (ReadStateObject)ar.AsyncState;
             Socket s = state.socket;
-            int setted = 0;
+            int iReceived = 0;
             try
             {
-                setted = s.EndReceive(ar);
+                iReceived = s.EndReceive(ar);
             }
             catch
             {
@@ -236,12 +236,12 @@ namespace belmeVik
             }
             
             // Zero bytes means the peer closed the connection in an orderly way.
-            if (setted>0)
+            if (iReceived>0)
             {            
                 // Only the bytes filled by this read are parsed, because the same 4096-byte buffer
                 // is reused by the next BeginReceive.
-                byte []bData = new byte[setted];
-                Array.Copy(state.buffer,0,bData,0,setted);
+                byte []bData = new byte[iReceived];
+                Array.Copy(state.buffer,0,bData,0,iReceived);
                 this.BeginInvoke(new SendBytesDelegate(Parsing), new object[]{bData});
                 try
                 {
@@ -301,7 +301,7 @@ namespace belmeVik
                         this.CommandParser((TelnetCommands)b);
                         break;
                     case MainParserState.OPTIONS:
-                        this.OptionsParses((TelnetOptions)b);
+                        this.OptionsParser((TelnetOptions)b);
                         break;
                     case MainParserState.SUB:
                         this.SubParser((TelnetOptions)b);
@@ -367,7 +367,7 @@ namespace belmeVik
                 case TelnetCommands.WONT:
                 case TelnetCommands.DO:
                 case TelnetCommands.DONT:
-                    // The verb is kept for OptionsParses, which gets the next byte.
+                    // The verb is kept for OptionsParser, which gets the next byte.
                     tc=cmd;          
                     mpState = MainParserState.OPTIONS;
                     break;
@@ -476,7 +476,7 @@ namespace belmeVik
         /// ways, DO TYPE is accepted and DO NAWS is answered with the window size. Everything else
         /// is refused: DO or DONT gets WONT, and WILL or WONT gets DONT.
         /// </summary>
-        private void OptionsParses(TelnetOptions opt)
+        private void OptionsParser(TelnetOptions opt)
         {
             if (opt==TelnetOptions.SGA)
             {
