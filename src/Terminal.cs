@@ -770,8 +770,7 @@ namespace belmeVik
 		}
 		private Brush GetBrush(Color clr)
 		{
-			// Colours not listed below are drawn in black, which includes the default light grey
-			// foreground only if it appears in the list; LightGray does appear.
+			// Colours not listed below are drawn in black.
 			Brush brush=brBlack;
 			if(clr==Color.Red)
 				brush=brRed;
