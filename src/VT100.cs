@@ -524,14 +524,10 @@ namespace belmeVik
                 }
                 if (opt==TelnetOptions.NAWS)
                 {
-                    // Width and height go as 16-bit values, high byte first, at 3-4 and 5-6.
                     // Example: 80 by 24 gives ff fa 1f 00 50 00 18 ff f0, and 300 columns 01 2c.
                     byte []bCmd= new byte[9]{(byte)TelnetCommands.IAC,(byte)TelnetCommands.SB,(byte)TelnetOptions.NAWS,
                         0,0,0,0,(byte)TelnetCommands.IAC,(byte)TelnetCommands.SE};
-                    bCmd[3] = Convert.ToByte(CharPanel.iSizeX >> 8);
-                    bCmd[4] = Convert.ToByte(CharPanel.iSizeX & 0xff);
-                    bCmd[5] = Convert.ToByte(CharPanel.iSizeY >> 8);
-                    bCmd[6] = Convert.ToByte(CharPanel.iSizeY & 0xff);
+                    SetNAWSSize(bCmd,CharPanel.iSizeX,CharPanel.iSizeY);
                     
                     SpecialSocketSend(bCmd);
                     mpState =  MainParserState.MAIN;
@@ -560,15 +556,22 @@ namespace belmeVik
                     {(byte)TelnetCommands.IAC,(byte)TelnetCommands.SB,(byte)TelnetOptions.NAWS,0,0,0,0,
                     (byte)TelnetCommands.IAC,(byte)TelnetCommands.SE,0x00};
     
-                // Each size goes as a 16-bit value, high byte first.
-                bCmd[3] = Convert.ToByte(x >> 8);
-                bCmd[4] = Convert.ToByte(x & 0xff);
-                bCmd[5] = Convert.ToByte(y >> 8);
-                bCmd[6] = Convert.ToByte(y & 0xff);
+                SetNAWSSize(bCmd,x,y);
                 SpecialSocketSend(bCmd);
                 byte []bCont= new byte[1]{0x00};
                 SpecialSocketSend(bCont);
             }            
+        }
+        /// <summary>
+        /// Puts the width and height into a NAWS subnegotiation at 3-4 and 5-6, each as a 16-bit
+        /// value, high byte first.
+        /// </summary>
+        private static void SetNAWSSize(byte[] bCmd,int x,int y)
+        {
+            bCmd[3] = Convert.ToByte(x >> 8);
+            bCmd[4] = Convert.ToByte(x & 0xff);
+            bCmd[5] = Convert.ToByte(y >> 8);
+            bCmd[6] = Convert.ToByte(y & 0xff);
         }
         #region Member
 
